@@ -45,10 +45,9 @@ namespace FTDI_245BM.Tests
                 Assert.Equal(opened, form.Controls[name].Enabled);
         }
 
-        // Clicks a button that shows a message box, closes the box from a timer and returns its text.
-        private string ClickForMessage(string name)
+        // Runs an action that opens another form modally; a timer hands that form to inspect, then closes it.
+        private void WithOtherForm(Action action, Action<Form> inspect)
         {
-            string text = null;
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
@@ -56,14 +55,22 @@ namespace FTDI_245BM.Tests
                 {
                     if (open == form) continue;
                     timer.Stop();
-                    text = (string)open.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(open);
+                    inspect(open);
                     open.Close();
                     return;
                 }
             };
             timer.Start();
-            Click(name);
+            action();
             timer.Dispose();
+        }
+
+        // Clicks a button that shows a message box and returns the box's text.
+        private string ClickForMessage(string name)
+        {
+            string text = null;
+            WithOtherForm(() => Click(name), box =>
+                text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
             return text;
         }
 
@@ -74,22 +81,15 @@ namespace FTDI_245BM.Tests
             string title = null;
             int controls = 0;
             bool openEnabled = false, othersEnabled = true;
-            Timer timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
+            WithOtherForm(() => typeof(FTDI_Test).Assembly.EntryPoint.Invoke(null, null), open =>
             {
-                timer.Stop();
-                foreach (Form open in Application.OpenForms)
-                    if (open != form) started = open;
+                started = open;
                 title = started.Text;
                 controls = started.Controls.Count;
                 openEnabled = started.Controls["but_Open"].Enabled;
                 foreach (string name in new[] { "but_SetBaudRate", "but_SetOUT", "but_SetIN", "tBar_Out" })
                     othersEnabled &= started.Controls[name].Enabled;
-                started.Close();
-            };
-            timer.Start();
-            typeof(FTDI_Test).Assembly.EntryPoint.Invoke(null, null);
-            timer.Dispose();
+            });
 
             Assert.IsType<FTDI_Test>(started);
             Assert.Equal("USBMOD-Testprogramm Velradex Systemelektronik", title);
