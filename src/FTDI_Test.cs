@@ -269,9 +269,12 @@ namespace FTDI_245BM
         {
             UInt32 us_BaudVal;
             string s_Sel_Baud = cB_BaudRate.Text;
-            // Convert.ToUInt32 throws on an empty or non-numeric combo box text, since the box
-            // also accepts free typing.
-            us_BaudVal = Convert.ToUInt32(s_Sel_Baud);
+            // The box also accepts free typing: an empty or non-numeric text is shown as an error.
+            if (!UInt32.TryParse(s_Sel_Baud, out us_BaudVal))
+            {
+                this.tB_BaudRate.Text = "Fehler!";
+                return;
+            }
 
             ftStat = myMOD.SetBaudRate(us_BaudVal);
             if (ftStat == FTDI.FT_STATUS.FT_OK)

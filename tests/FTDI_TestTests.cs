@@ -135,12 +135,16 @@ namespace FTDI_245BM.Tests
         }
 
         [Fact]
-        public void SetBaudRate_RefusedRate_ShowsError()
+        public void SetBaudRate_RefusedOrNonNumericRate_ShowsError()
         {
             Click("but_Open");
-            Get<ComboBox>("cB_BaudRate").Text = "0";
-            Click("but_SetBaudRate");
-            Assert.Equal("Fehler!", Get<TextBox>("tB_BaudRate").Text);
+            foreach (string text in new[] { "0", "abc" })
+            {
+                Get<TextBox>("tB_BaudRate").Text = "";
+                Get<ComboBox>("cB_BaudRate").Text = text;
+                Click("but_SetBaudRate");
+                Assert.Equal("Fehler!", Get<TextBox>("tB_BaudRate").Text);
+            }
             Assert.DoesNotContain("Baud rate", output.ToString());
         }
 
